@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class BKCollisionWeapon : MonoBehaviour
+{
+    private BKStage _stage;
+
+    private void Awake()
+    {
+        _stage = GameObject.FindObjectOfType<BKStage>();
+    }
+
+    private void OnTriggerStay(Collider other_)
+    {
+        if(other_.gameObject.tag == "Foe")
+        {
+            if((other_.gameObject.GetComponent<BKFoe>().GetState() != BKCharacterState.Dead)
+                && (other_.gameObject.GetComponent<BKFoe>().GetState() != BKCharacterState.Remove))
+            {
+                _stage.AttackFoe(other_.gameObject);
+            }
+        }
+    }
+}

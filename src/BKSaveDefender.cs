@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BKSaveDefender : ScriptableObject
+{
+    public int _code;
+    public bool _selected;
+}
