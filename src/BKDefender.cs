@@ -366,7 +366,7 @@ public class BKDefender : MonoBehaviour
         }
         else if(_state == BKCharacterState.Hit) //hit
         {
-            if(_direction == BKDirection.Left || _direction == BKDirection.LeftBottom)
+            if(_direction == BKDirection.LeftTop || _direction == BKDirection.LeftBottom)
             {
                 _aniStartIndex = 70;
             }
@@ -379,7 +379,7 @@ public class BKDefender : MonoBehaviour
         }
         else if(_state == BKCharacterState.Dead) //dead
         {
-            if(_direction == BKDirection.Left || _direction == BKDirection.LeftBottom)
+            if(_direction == BKDirection.LeftTop || _direction == BKDirection.LeftBottom)
             {
                 _aniStartIndex = 80;
             }

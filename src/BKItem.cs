@@ -5,11 +5,20 @@ using UnityEngine;
 /// </summary>
 public class BKItem : ScriptableObject
 {
+	// Child indexes of an item entry in the item panel: its Texts, Images and Buttons.
+	public const int BKItem_Count = 0;
+	public const int BKItem_Coin = 1;
+	public const int BKItem_Icon = 0;
+	public const int BKItem_PlugIn = 1;
+	public const int BKItem_NormalButton = 2;
+	public const int BKItem_PressButton = 3;
+	public const int BKItem_Buy = 2;
+
 	private BKItemTable	_tableData;
 	private bool	_used;
 	private float	_startTime;
 	private float	_coolTime;
-	void FixedUpdate()
+	public void FixedUpdate()
 	{
 		if (!_used)
 		{

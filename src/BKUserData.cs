@@ -6,9 +6,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using Facebook.Unity;
-using Stores;
 using System;
-using AssemblyCSharp;
 using UnityEngine.Networking;
 using UnityEngine.SocialPlatforms;
 
