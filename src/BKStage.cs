@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook.Unity;
-using Facebook.MiniJSON;
 using GooglePlayGames;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.Purchasing;
@@ -459,25 +458,24 @@ public class BKStage: ScriptableObject
 				_resultStageScore += _currentStage;
 				_currentStage++;
 
-				// _stageTableIndex stops at the table Count and so keeps reusing the last row.
-				// _currentStage keeps growing and is still used to look up the table for the
-				// background and rush count, so those lookups depend on rows existing for every
-				// stage that is reached.
+				// _stageTableIndex stops at the table Count and so keeps reusing the last row,
+				// while _currentStage keeps growing. Every row lookup goes through
+				// _stageTableIndex, so stages past the last row keep its values.
 				_stageTableIndex++;
 				if (_stageTableIndex > _table._stageTable.Count)
 					_stageTableIndex = _table._stageTable.Count;
 				// The background is rebuilt only when the prefab name differs between consecutive
 				// stages, which avoids an extra Destroy and Instantiate on every clear.
-				if (((BKStageTable)_table._stageTable [_currentStage])._backgoundPrefebName != ((BKStageTable)_table._stageTable [_currentStage - 1])._backgoundPrefebName)
+				if (((BKStageTable)_table._stageTable [_stageTableIndex])._backgoundPrefebName != ((BKStageTable)_table._stageTable [_stageTableIndex - 1])._backgoundPrefebName)
 				{
 					Destroy(_backgound);
-					_backgound = Instantiate (Resources.Load<GameObject> (((BKStageTable)_table._stageTable [_currentStage])._backgoundPrefebName)) as GameObject;
+					_backgound = Instantiate (Resources.Load<GameObject> (((BKStageTable)_table._stageTable [_stageTableIndex])._backgoundPrefebName)) as GameObject;
 				}
 
 				_uiManager.SetStageText(_currentStage);
 				_uiManager.SetStageBar(0.0f);
 				_nextStageTime = Time.fixedTime + ((BKStageTable)_table._stageTable[_stageTableIndex])._time;
-				_rushInitCount = ((BKStageTable)_table._stageTable [_currentStage])._rushCount;
+				_rushInitCount = ((BKStageTable)_table._stageTable [_stageTableIndex])._rushCount;
 
 				if (((BKStageTable)_table._stageTable[_stageTableIndex])._healthPack > 0)
 					CreateHealth(BKDirection.BKDirection_None);
@@ -702,6 +700,8 @@ public class BKStage: ScriptableObject
 		_uiManager._optionBGMPanel[1].gameObject.SetActive(!_userData.GetBGMEnable());
 		_uiManager._optionSoundImage[1].enabled = !(_userData.GetSoundEnable());
 		_uiManager._optionSoundPanel[1].gameObject.SetActive(!_userData.GetSoundEnable());
+		_audioManager.EnableBGMAudio(_userData.GetBGMEnable());
+		_audioManager.EnableEffectAudio(_userData.GetSoundEnable());
 
 		_uiManager.ChangeLocalizationText((int)_userData.GetSelectedLanguage(), false);
 
@@ -1556,8 +1556,8 @@ public class BKStage: ScriptableObject
 			return;
 
 		_userData.SetSelectedLanguage((BKLanguage)languageCode_);
-		_uiManager.ChangeLocalizationText (languageCode_, FB.IsLoggedIn);
-		_uiManager.SetDefenderName (((BKTextTable)_textTable [((BKDefenderTable)_table._defenderTable [_selectDefender.GetComponent<BKDefender> ().GetCode ()])._nameTextCode])._text [(int)_userData.GetSelectedLanguage ()]);
+		_uiManager.ChangeLocalizationText (languageCode_, !FB.IsLoggedIn);
+		_uiManager.SetDefenderName (((BKTextTable)_textTable [((BKDefenderTable)_table._defenderTable [_defenderList[_currentDefenderSlot].GetComponent<BKDefender> ().GetCode ()])._nameTextCode])._text [(int)_userData.GetSelectedLanguage ()]);
 		ShowLanguageSelect (false);
 	}
 
@@ -1851,5 +1851,6 @@ public class BKStage: ScriptableObject
 
 	public void ToggleLogText()
 	{
+		_uiManager.ToggleLogText();
 	}
 }

@@ -242,10 +242,10 @@ public class BKUIManager : MonoBehaviour
 
 		// Set Dir Button Size
 		Vector2 dirButtonSize             = new Vector2(scaler.referenceResolution.x * 0.5f, _mainPanelHeight * 0.5f);
-		RectTransform rectLeftDirButton   = _dirButton[(int)BKDirection.BKDirection_Left].GetComponent<RectTransform>();
-		RectTransform rectUpDirButton     = _dirButton[(int)BKDirection.BKDirection_Up].GetComponent<RectTransform>();
-		RectTransform rectRightDirButton  = _dirButton[(int)BKDirection.BKDirection_Right].GetComponent<RectTransform>();
-		RectTransform rectDownDirButton   = _dirButton[(int)BKDirection.BKDirection_Down].GetComponent<RectTransform>();
+		RectTransform rectLeftDirButton   = _dirButton[(int)BKDirection.LeftTop].GetComponent<RectTransform>();
+		RectTransform rectUpDirButton     = _dirButton[(int)BKDirection.RightTop].GetComponent<RectTransform>();
+		RectTransform rectRightDirButton  = _dirButton[(int)BKDirection.RightBottom].GetComponent<RectTransform>();
+		RectTransform rectDownDirButton   = _dirButton[(int)BKDirection.LeftBottom].GetComponent<RectTransform>();
 		rectLeftDirButton.sizeDelta  = dirButtonSize;
 		rectUpDirButton.sizeDelta    = dirButtonSize;
 		rectRightDirButton.sizeDelta = dirButtonSize;
@@ -388,7 +388,7 @@ public class BKUIManager : MonoBehaviour
 	{
 		// Values outside the real directions are ignored and leave the current pressed image as it
 		// is.
-		if((direction_ <= BKDirection.BKDirection_Notting) ||
+		if((direction_ <= BKDirection.BKDirection_None) ||
 		   (direction_ >= BKDirection.BKDirection_Max))
 		{
 			return;
@@ -704,8 +704,8 @@ public class BKUIManager : MonoBehaviour
 	public void SetRoleIcon(BKDefender.BKDefenderAttackType attackType_)
 	{
 		// Both role icons are hidden first, so BKDefenderAttackType_None shows no icon at all.
-		_roleImage[(int)BKDefender.BKDefenderAttackType.BKDefenderAttackType_Laser].gameObject.SetActive(false);
-		_roleImage[(int)BKDefender.BKDefenderAttackType.BKDefenderAttackType_Sonic].gameObject.SetActive(false);
+		_roleImage[(int)BKDefender.BKDefenderAttackType.Melee].gameObject.SetActive(false);
+		_roleImage[(int)BKDefender.BKDefenderAttackType.Ranged].gameObject.SetActive(false);
 		if(attackType_ == BKDefender.BKDefenderAttackType.BKDefenderAttackType_None)
 		{
 			return;
@@ -772,6 +772,7 @@ public class BKUIManager : MonoBehaviour
 	// Log
 	public void ToggleLogText()
 	{
+		_logPanel.SetActive(!_logPanel.activeSelf);
 	}
 
 	// Store
