@@ -135,6 +135,21 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void StagesPastTheLastRowKeepItsValuesAndRiseOnce()
+    {
+        StartGame();
+        QuietStages();
+        foreach (BKStageTable row in Table._stageTable.Values)
+            row._time = 0.2f;
+        Host.Press("OnStartButtonClick");
+        Assert.True(WaitFor(() => UI._currentStage.text == "Stage 13", 4f));
+        Assert.Equal(Enumerable.Range(1, 12).Sum(), Get<int>(Stage, "_currentScore"));
+        Assert.Equal(10, Get<int>(Stage, "_stageTableIndex"));
+        Assert.Equal(((BKStageTable)Table._stageTable[10])._rushCount, Get<int>(Stage, "_rushInitCount"));
+        Assert.DoesNotContain(Engine.Errors, e => !(e is System.Net.Sockets.SocketException));
+    }
+
+    [Fact]
     public void RushDirectionWrapsAroundItsPattern()
     {
         StartGame();
