@@ -2,7 +2,6 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
@@ -15,8 +14,6 @@ namespace UnityEngine.Networking
     {
         public string url { get; set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public bool isDone { get; private set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
@@ -33,7 +30,6 @@ namespace UnityEngine.Networking
                 if (handler.UseProxy) handler.Proxy = new WebProxy(proxy);
                 using HttpClient client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
                 using HttpResponseMessage response = client.GetAsync(url).GetAwaiter().GetResult();
-                responseCode = (long)response.StatusCode;
                 byte[] body = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                 if (response.IsSuccessStatusCode)
                 {
@@ -41,25 +37,12 @@ namespace UnityEngine.Networking
                     downloadHandler.data = body;
                 }
                 else
-                    error = "HTTP/1.1 " + responseCode + " " + response.ReasonPhrase;
-            }
-            catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.NameResolutionError)
-            {
-                error = "Cannot resolve destination host";
-            }
-            catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.ConnectionError)
-            {
-                error = "Cannot connect to destination host";
-            }
-            catch (TaskCanceledException)
-            {
-                error = "Request timeout";
+                    error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e)
             {
                 error = e.Message;
             }
-            isDone = true;
             return new AsyncOperation();
         }
     }
