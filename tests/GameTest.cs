@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -94,11 +93,6 @@ public abstract class GameTest : IDisposable
             Engine.RunFrame();
         }
         return condition_();
-    }
-
-    protected static bool Playing(AudioSource[] sources_, int index_)
-    {
-        return sources_[index_].isPlaying;
     }
 
     protected static string Text(int code_, int language_ = 0)
