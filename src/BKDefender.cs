@@ -294,6 +294,7 @@ public class BKDefender : MonoBehaviour
         _attackPower    = _tableData._attackPower;
         _maxHealth      = _tableData._maxHealth;
         _attackRange    = _tableData._attackRange;
+        SetAttackRange(0f);
         _health         = _tableData._maxHealth;
 
         _attackSpeed = 1f / _tableData._attackPerSecond;

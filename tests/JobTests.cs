@@ -47,6 +47,11 @@ public class JobTests : GameTest
     {
         QuietStages();
         Host.Press("OnStartButtonClick");
+        LoseThisRound();
+    }
+
+    static void LoseThisRound()
+    {
         Host.Press("OnRightBottomButtonClick");
         Defender.SetHealth(1);
         SendFoe(6, BKDirection.LeftTop);
@@ -172,6 +177,13 @@ public class JobTests : GameTest
         Assert.Equal("225/225", UI._currentHealth.text);
         Assert.Equal(2.5f, Get<GameObject>(Defender, "_attackDistanceGO").transform.localScale.x, 3);
         Assert.True(BGMPlaying(BKBGMCode.Play));
+
+        // The next round without the Laser has the table's reach again.
+        LoseThisRound();
+        Host.Press("OnSkipAdsClick");
+        Host.Press("OnStartButtonClick");
+        Assert.Equal(150f, Get<GameObject>(Defender, "_weaponGO").GetComponent<BoxCollider>().size.z, 3);
+        Assert.Equal(1.5f, Get<GameObject>(Defender, "_attackDistanceGO").transform.localScale.x, 3);
     }
 
     [Fact]
