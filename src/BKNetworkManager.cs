@@ -80,6 +80,8 @@ public class BKNetworkManager : MonoBehaviour
         {
             response = 0;
             _BKLog.AddLog("Check Account from Server Fail, err: " + webRequest.error); 
+            eventHandler_(accountName_, response);
+            yield break;
         }
 
         string newUser = null;
@@ -96,6 +98,11 @@ public class BKNetworkManager : MonoBehaviour
             }
         }
 
+        if (newUser == null)
+        {
+            eventHandler_(accountName_, response);
+            yield break;
+        }
         string reserved = "new_user=";
         int idx = newUser.IndexOf (reserved) + reserved.Length;
         string result = newUser.Substring (idx, newUser.Length - idx);
@@ -110,9 +117,9 @@ public class BKNetworkManager : MonoBehaviour
     private IEnumerator CreateAccount(string accountName_, string password_, string userData_, bool encryptedUserData, Action<string, int> eventHandler_)
     {
         string encryptedData;
-        if (!encryptedUserData)
+        if (!encryptedUserData || userData_ == null)
         {
-            encryptedData = Encrypt(userData_, "12345678901234567890123456789012");
+            encryptedData = Encrypt(userData_ ?? string.Empty, "12345678901234567890123456789012");
         }
         else
         {
@@ -139,6 +146,8 @@ public class BKNetworkManager : MonoBehaviour
         {
             response = 0;
             _BKLog.AddLog("Create Account from Server Fail, err: " + webRequest.error);
+            eventHandler_(accountName_, response);
+            yield break;
         }
 
         string newUser = null;
@@ -155,6 +164,11 @@ public class BKNetworkManager : MonoBehaviour
             }
         }
 
+        if (newUser == null)
+        {
+            eventHandler_(accountName_, response);
+            yield break;
+        }
         string reserved = "account_create=";
         int idx = newUser.IndexOf(reserved) + reserved.Length;
         string result = newUser.Substring(idx, newUser.Length - idx);
@@ -191,6 +205,8 @@ public class BKNetworkManager : MonoBehaviour
         {
             response = 0;
             _BKLog.AddLog("Login to Server Fail, err: " + webRequest.error);
+            eventHandler_(accountName_, password_, response);
+            yield break;
         }
 
         string newUser = null;
@@ -207,6 +223,11 @@ public class BKNetworkManager : MonoBehaviour
             }
         }
 
+        if (newUser == null)
+        {
+            eventHandler_(accountName_, password_, response);
+            yield break;
+        }
         string reserved = "login=";
         int idx = newUser.IndexOf(reserved) + reserved.Length;
         string result = newUser.Substring(idx, newUser.Length - idx);
@@ -235,13 +256,18 @@ public class BKNetworkManager : MonoBehaviour
         else
         {
             _BKLog.AddLog("Recv UserData from Server Fail, err: " + webRequest.error);
+            yield break;
         }
         string[] stringSeparators = new string[] { "\n" };
         string allText = Encoding.Default.GetString(webRequest.downloadHandler.data);
         string[] lines = allText.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
 
         char[] delimiters = new char[] { '&' };
-        string[] parm = lines[1].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+        string[] parm = lines.Length < 2 ? new string[0] : lines[1].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+        if (parm.Length < 2)
+        {
+            yield break;
+        }
 
         string reserved = "user_data=";
         int idx = parm[1].IndexOf(reserved) + reserved.Length;

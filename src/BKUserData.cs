@@ -116,10 +116,18 @@ public class BKUserData : MonoBehaviour
             return false;
         //load xml
         XmlDocument xmlDoc = new XmlDocument();
-        xmlDoc.Load(_pathFileName);
-        XmlElement xmlRoot = xmlDoc.DocumentElement;
-        string innerText = xmlRoot.InnerXml;
-        xmlRoot.InnerXml = Decrypt(innerText, _key);
+        try
+        {
+            xmlDoc.Load(_pathFileName);
+            XmlElement xmlRoot = xmlDoc.DocumentElement;
+            string innerText = xmlRoot.InnerXml;
+            xmlRoot.InnerXml = Decrypt(innerText, _key);
+        }
+        catch (Exception e) when (e is XmlException || e is FormatException || e is CryptographicException)
+        {
+            // A corrupted file reads as no file, so the callers make default data.
+            return false;
+        }
 
         XmlNodeList list;
 
@@ -675,9 +683,7 @@ public class BKUserData : MonoBehaviour
 
     IEnumerator CheckAccount(string userName_, Action<string, int> eventHandler_)
     {
-        string nameReplaced = GetUserName();
-        nameReplaced = nameReplaced.Replace("+", "%2B");
-        nameReplaced = nameReplaced.Replace(" ", "%20");
+        string nameReplaced = Uri.EscapeDataString(GetUserName());
         UnityWebRequest webRequest = UnityWebRequest.Get("http://api.game-server.example/blocking/blocking_check_account.php?account_name=" + nameReplaced);
         yield return webRequest.Send();
         int response = 0;
@@ -685,6 +691,8 @@ public class BKUserData : MonoBehaviour
         if (webRequest.error != null)
         {
             response = 0;
+            eventHandler_.Invoke(userName_, response);
+            yield break;
         }
         else
         {
@@ -720,9 +728,7 @@ public class BKUserData : MonoBehaviour
 
     IEnumerator CreateAccount(Action<int> eventHandler_)
     {
-        string nameReplaced = GetUserName();
-        nameReplaced = nameReplaced.Replace("+", "%2B");
-        nameReplaced = nameReplaced.Replace(" ", "%20");
+        string nameReplaced = Uri.EscapeDataString(GetUserName());
 
         string passReplaced = _pass;
         passReplaced = passReplaced.Replace("+", "%2B");
@@ -739,6 +745,8 @@ public class BKUserData : MonoBehaviour
         if (webRequest.error != null)
         {
             response = 0;
+            eventHandler_.Invoke(response);
+            yield break;
         }
         else
         {
@@ -778,9 +786,7 @@ public class BKUserData : MonoBehaviour
 
     IEnumerator Login(string userName_, Action<string, int> eventHandler_)
     {
-        string nameReplaced = GetUserName();
-        nameReplaced = nameReplaced.Replace("+", "%2B");
-        nameReplaced = nameReplaced.Replace(" ", "%20");
+        string nameReplaced = Uri.EscapeDataString(GetUserName());
 
         string passReplaced = _pass;
         passReplaced = passReplaced.Replace("+", "%2B");
@@ -793,6 +799,8 @@ public class BKUserData : MonoBehaviour
         if (webRequest.error != null)
         {
             response = 0;
+            eventHandler_.Invoke(userName_, response);
+            yield break;
         }
         else
         {
@@ -828,9 +836,7 @@ public class BKUserData : MonoBehaviour
 
     IEnumerator RecvUserData(Action<string> eventHandler_)
     {
-        string nameReplaced = GetUserName();
-        nameReplaced = nameReplaced.Replace("+", "%2B");
-        nameReplaced = nameReplaced.Replace(" ", "%20");
+        string nameReplaced = Uri.EscapeDataString(GetUserName());
 
         string passReplaced = _pass;
         passReplaced = passReplaced.Replace("+", "%2B");
@@ -840,6 +846,8 @@ public class BKUserData : MonoBehaviour
         yield return webRequest.Send();
         if (webRequest.error != null)
         {
+            eventHandler_.Invoke(null);
+            yield break;
         }
 
         string[] stringSeparators = new string[] { "\n" };
@@ -847,7 +855,12 @@ public class BKUserData : MonoBehaviour
         string[] lines = allText.Split(stringSeparators, StringSplitOptions.RemoveEmptyEntries);
 
         char[] delimiters = new char[] { '&' };
-        string[] parm = lines[1].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+        string[] parm = lines.Length < 2 ? new string[0] : lines[1].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+        if (parm.Length < 2)
+        {
+            eventHandler_.Invoke(null);
+            yield break;
+        }
 
         string reserved = "user_data=";
         int idx = parm[1].IndexOf(reserved) + reserved.Length;
@@ -858,9 +871,7 @@ public class BKUserData : MonoBehaviour
 
     IEnumerator SendUserData()
     {
-        string nameReplaced = GetUserName();
-        nameReplaced = nameReplaced.Replace("+", "%2B");
-        nameReplaced = nameReplaced.Replace(" ", "%20");
+        string nameReplaced = Uri.EscapeDataString(GetUserName());
 
         string passReplaced = _pass;
         passReplaced = passReplaced.Replace("+", "%2B");
@@ -960,7 +971,7 @@ public class BKUserData : MonoBehaviour
         xmlDoc.AppendChild(xmlDec);
         XmlNode root = xmlDoc.CreateNode(XmlNodeType.Element, "UserData", string.Empty);
         xmlDoc.AppendChild(root);
-        root.InnerXml = userData_;
+        root.InnerXml = userData_ ?? string.Empty;
         XmlWriterSettings settings = new XmlWriterSettings();
         settings.Indent = true;
         settings.IndentChars = ("    ");
@@ -970,7 +981,15 @@ public class BKUserData : MonoBehaviour
         xmlDoc.Save(writer);
         writer.Close();
 
-        LoadXmlFile();
+        if (LoadXmlFile() == false)
+        {
+            string userName = GetUserName();
+            DeleteXmlFile();
+            CreateDefaultXmlFile();
+
+            _userName = userName;
+            SaveXmlFile();
+        }
 
         SetReadyState();
     }

@@ -573,6 +573,13 @@ public class JobTests : GameTest
         Assert.False(File.Exists(file));
         Assert.False(UserData.LoadXmlFile());
         Assert.Null(UserData.GetXmlFileData());
+
+        // A corrupted file is replaced by default data at the next start.
+        File.WriteAllText(file, "<UserData>not base64</UserData>");
+        Engine.Reset();
+        StartGame();
+        Assert.True(UserData.GetReadyState());
+        Assert.Equal("0", UI._currentCoin.text);
     }
 
     [Fact]

@@ -74,6 +74,19 @@ public class ServerTests : GameTest
         Social.ReportScore(500, "PLAY_GAMES_ID_5", null);
         StartGame();
         Assert.Equal("500", UI._scoreText[(int)BKStageScore.BKStageScore_HighScore].text);
+
+        // Received data that reads as nothing gives default data; so does a receive that fails.
+        Ask("blocking_send_user_data.php?account_name=Player&password=YOUR_ACCOUNT_PASSWORD&user_data=");
+        NewDevice();
+        StartGame();
+        Assert.True(UserData.GetReadyState());
+        Assert.Equal(1000001, UserData.GetSelectDefender());
+        Environment.SetEnvironmentVariable("HTTP_PROXY", null);
+        UserData.AddCurrentCoin(40);
+        UserData.RecvUserDataFromServer();
+        Host.RunFrames(1);
+        Assert.Equal(0, UserData.GetCurrentCoin());
+        Assert.DoesNotContain(Engine.Errors, e => !(e is SocketException));
     }
 
     [Fact]
@@ -93,6 +106,12 @@ public class ServerTests : GameTest
         Assert.Contains("Recv UserData from Server Success", UI._logText.text);
         Assert.DoesNotContain(Engine.Errors, e => !(e is SocketException));
 
+        // Without a data file the account is still created.
+        File.Delete(Path.Combine(_dataPath, "BKUserData.xml"));
+        network.EventHandlerCheckAccount("Bob", 2);
+        Host.RunFrames(6);
+        Assert.Contains("login=success", Ask("blocking_login.php?account_name=Bob&password=12345678901234567890123456789012"));
+
         File.WriteAllText(Path.Combine(_dataPath, "Plain.xml"), "<UserData><Money>5</Money></UserData>");
         Assert.Equal("<Money>5</Money>", network.GetUserDataFromXmlFile("Plain.xml"));
         string encrypted = network.GetUserDataFromXmlFile("Plain.xml", true);
@@ -100,6 +119,18 @@ public class ServerTests : GameTest
         Assert.Equal(encrypted, network.GetUserDataFromEncryptedXmlFile("Encrypted.xml", true));
         Assert.Equal("<Money>5</Money>", network.GetUserDataFromEncryptedXmlFile("Encrypted.xml"));
         Assert.Null(network.GetUserDataFromXmlFile("Missing.xml"));
+
+        // Offline, each account call answers its caller with a failure, and a receive stops.
+        Environment.SetEnvironmentVariable("HTTP_PROXY", null);
+        int created = -1, loggedIn = -1;
+        response = -1;
+        network.CkeckAccountFromServer("Carol", (name_, response_) => response = response_);
+        network.CreateAccountToServer("Carol", "p", "x", false, (name_, response_) => created = response_);
+        network.LoginToServer("Carol", "p", (name_, password_, response_) => loggedIn = response_);
+        network.RecvUserDataFromServer("Carol", "p", (name_, password_, data_) => { });
+        Host.RunFrames(2);
+        Assert.Equal(new[] { 0, 0, 0 }, new[] { response, created, loggedIn });
+        Assert.DoesNotContain(Engine.Errors, e => !(e is SocketException));
     }
 
     [Fact]
