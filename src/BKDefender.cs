@@ -171,9 +171,9 @@ public class BKDefender : MonoBehaviour
                     //에니메이션 수행한 뒤 꺼지는 듯한 연출 2초 후 좁아지기 시작
                     if(_deadTime + 2.0f < Time.fixedTime)
                     {
-                        _scaleDelta.x -= 0.02f;
-                        _scaleDelta.y -= 0.02f;
-                        _scaleDelta.z -= 0.02f;
+                        _scaleDelta.x = Mathf.Max(_scaleDelta.x - 0.02f, 0f);
+                        _scaleDelta.y = Mathf.Max(_scaleDelta.y - 0.02f, 0f);
+                        _scaleDelta.z = Mathf.Max(_scaleDelta.z - 0.02f, 0f);
 
                         _upDelta += 0.002f;
 
@@ -184,7 +184,7 @@ public class BKDefender : MonoBehaviour
                         _temp.Set(_defenderGO.transform.localPosition.x,_defenderGO.transform.localPosition.y,_defenderGO.transform.localPosition.z + _upDelta);
                         _defenderGO.transform.localPosition = _temp;
 
-                        _temp.Set(_defenderGO.transform.localRotation.x,_defenderGO.transform.localRotation.y + _rotationDelta,_defenderGO.transform.localRotation.z);
+                        _temp.Set(_defenderGO.transform.localEulerAngles.x,_defenderGO.transform.localEulerAngles.y + _rotationDelta,_defenderGO.transform.localEulerAngles.z);
                         _defenderGO.transform.localEulerAngles = _temp;
                     }
 

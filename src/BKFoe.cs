@@ -130,6 +130,7 @@ public class BKFoe : MonoBehaviour
 					// Alpha drops 0.025 per fixed step, so 40 steps after death the foe is marked
 					// for removal.
 					_texAlpha -= 0.025f;
+					_mat.color = new Color(_mat.color.r, _mat.color.g, _mat.color.b, _texAlpha);
 					if (_texAlpha <= 0.0f)
 					{
 						SetState(BKCharacterState.Remove);
@@ -173,7 +174,8 @@ public class BKFoe : MonoBehaviour
 		if (direction_ == BKDirection.BKDirection_None)
 		{
 			// Rotation is 45, 135, 225 or 315 degrees, so foes approach only along diagonals.
-			_directionRotate = new Vector3(0f, 45f + 90f * Random.Range(0, 4), 0f);
+			_direction = (BKDirection)Random.Range(0, 4);
+			_directionRotate = new Vector3(0f, 45f + 90f * (int)_direction, 0f);
 		}
 		else
 		{

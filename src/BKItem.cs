@@ -51,13 +51,16 @@ public class BKItem : ScriptableObject
 	{
 		return _tableData;
 	}
-	public void Use()
+	public bool Use()
 	{
-		if (!_used)
+		// Only an item that is neither running nor cooling down starts again.
+		if (_coolTime == 0.0f)
 		{
 			_startTime= Time.fixedTime;			
 			_coolTime = Time.fixedTime;
+			return true;
 		}
+		return false;
 	}
 	public bool IsUsed()
 	{

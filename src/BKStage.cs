@@ -1465,7 +1465,8 @@ public class BKStage: ScriptableObject
 
 		_audioManager.PlayEffect (BKUIAudioCode.BKUIAudioCode_Begin);
 
-		_selectItem [indexCode_].Use();
+		if (!_selectItem [indexCode_].Use())
+			return;
 		if (_selectItem [indexCode_].GetTableData ()._slow > 0.0f)
 		{
 			// The slow factor multiplies the speed of foes already on the field. Later spawns are
@@ -1693,6 +1694,7 @@ public class BKStage: ScriptableObject
 		tex.Apply();
 
 		_screenshot = tex.EncodeToPNG();
+		Destroy(tex);
 	}
 		
 	/// <summary>

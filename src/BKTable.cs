@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Globalization;
 using Ideafixxxer.CsvParser;
 
 /// <summary>
@@ -178,14 +179,13 @@ public class BKTable : MonoBehaviour
             // Convert.ToInt32 throws FormatException on non-numeric text, and nothing catches it,
             // so one bad cell aborts the whole load.
             if(dataTable[i][1] != string.Empty){bkst._code = Convert.ToInt32(dataTable[i][1]);}
-            // Convert.ToSingle parses with the current culture, so a decimal written like "1.5"
-            // may fail or be misread on locales that use a comma.
-            if(dataTable[i][2] != string.Empty){bkst._time = Convert.ToSingle(dataTable[i][2]);}
-            if(dataTable[i][3] != string.Empty){bkst._foeMinGenTime = Convert.ToSingle(dataTable[i][3]);}
-            if(dataTable[i][4] != string.Empty){bkst._foeMaxGenTime = Convert.ToSingle(dataTable[i][4]);}
-            if(dataTable[i][5] != string.Empty){bkst._foeMinVelocityScale = Convert.ToSingle(dataTable[i][5]);}
-            if(dataTable[i][6] != string.Empty){bkst._foeMaxVelocityScale = Convert.ToSingle(dataTable[i][6]);}
-            if(dataTable[i][7] != string.Empty){bkst._rushIntervalTime = Convert.ToSingle(dataTable[i][7]);}
+            // Decimals are written with a point, read the same on every locale.
+            if(dataTable[i][2] != string.Empty){bkst._time = Convert.ToSingle(dataTable[i][2], CultureInfo.InvariantCulture);}
+            if(dataTable[i][3] != string.Empty){bkst._foeMinGenTime = Convert.ToSingle(dataTable[i][3], CultureInfo.InvariantCulture);}
+            if(dataTable[i][4] != string.Empty){bkst._foeMaxGenTime = Convert.ToSingle(dataTable[i][4], CultureInfo.InvariantCulture);}
+            if(dataTable[i][5] != string.Empty){bkst._foeMinVelocityScale = Convert.ToSingle(dataTable[i][5], CultureInfo.InvariantCulture);}
+            if(dataTable[i][6] != string.Empty){bkst._foeMaxVelocityScale = Convert.ToSingle(dataTable[i][6], CultureInfo.InvariantCulture);}
+            if(dataTable[i][7] != string.Empty){bkst._rushIntervalTime = Convert.ToSingle(dataTable[i][7], CultureInfo.InvariantCulture);}
             if(dataTable[i][8] != string.Empty){bkst._rushCount = Convert.ToInt32(dataTable[i][8]);}
             if(dataTable[i][9] != string.Empty)
             {
@@ -243,14 +243,14 @@ public class BKTable : MonoBehaviour
             if(dataTable[i][3] != string.Empty){bkdt._descTextCode = Convert.ToInt32(dataTable[i][3]);}
             if(dataTable[i][4] != string.Empty){bkdt._attackPower = Convert.ToInt32(dataTable[i][4]);}
             if(dataTable[i][5] != string.Empty){bkdt._maxHealth = Convert.ToInt32(dataTable[i][5]);}
-            if (dataTable[i][6] != string.Empty){ bkdt._attackRange = Convert.ToSingle(dataTable[i][6]); }
+            if (dataTable[i][6] != string.Empty){ bkdt._attackRange = Convert.ToSingle(dataTable[i][6], CultureInfo.InvariantCulture); }
             if(dataTable[i][7] != string.Empty){bkdt._attackType = (BKDefender.BKDefenderAttackType)Convert.ToInt32(dataTable[i][7]);}
-            if(dataTable[i][8] != string.Empty){bkdt._projectileSpeed = Convert.ToSingle(dataTable[i][8]);}
+            if(dataTable[i][8] != string.Empty){bkdt._projectileSpeed = Convert.ToSingle(dataTable[i][8], CultureInfo.InvariantCulture);}
             if(dataTable[i][9] != string.Empty){bkdt._attackPerSecond = Convert.ToInt32(dataTable[i][9]);}
             if(dataTable[i][10] != string.Empty){bkdt._coinPrice = Convert.ToInt32(dataTable[i][10]);}
-            if(dataTable[i][11] != string.Empty){bkdt._cashPrice = Convert.ToSingle(dataTable[i][11]);}
+            if(dataTable[i][11] != string.Empty){bkdt._cashPrice = Convert.ToSingle(dataTable[i][11], CultureInfo.InvariantCulture);}
             if(dataTable[i][12] != string.Empty){bkdt._modelPrefebName = dataTable[i][12];}
-            if(dataTable[i][13] != string.Empty){bkdt._modelSizeScale = Convert.ToSingle(dataTable[i][13]);}
+            if(dataTable[i][13] != string.Empty){bkdt._modelSizeScale = Convert.ToSingle(dataTable[i][13], CultureInfo.InvariantCulture);}
             if(dataTable[i][14] != string.Empty){bkdt._weaponPrefebName = dataTable[i][14];}
             if(dataTable[i][15] != string.Empty){bkdt._resultImageName = dataTable[i][15];}
 
@@ -289,12 +289,12 @@ public class BKTable : MonoBehaviour
             if(dataTable[i][4] != string.Empty){bkft._attackPower = Convert.ToInt32(dataTable[i][4]);}
             if(dataTable[i][5] != string.Empty){bkft._maxHealth = Convert.ToInt32(dataTable[i][5]);}
             if(dataTable[i][6] != string.Empty){bkft._attackPerSecond = Convert.ToInt32(dataTable[i][6]);}
-            if(dataTable[i][7] != string.Empty){bkft._firstAttackTime = Convert.ToSingle(dataTable[i][7]);}
-            if(dataTable[i][8] != string.Empty){bkft._velocity = Convert.ToSingle(dataTable[i][8]);}
+            if(dataTable[i][7] != string.Empty){bkft._firstAttackTime = Convert.ToSingle(dataTable[i][7], CultureInfo.InvariantCulture);}
+            if(dataTable[i][8] != string.Empty){bkft._velocity = Convert.ToSingle(dataTable[i][8], CultureInfo.InvariantCulture);}
             if(dataTable[i][9] != string.Empty){bkft._defeatScore = Convert.ToInt32(dataTable[i][9]);}
             if(dataTable[i][10] != string.Empty){bkft._movementPattern = (BKFoeTable.BKFoeMovePattern)Convert.ToInt32(dataTable[i][10]);}
             if(dataTable[i][11] != string.Empty){bkft._modelPrefebName = dataTable[i][11];}
-            if(dataTable[i][12] != string.Empty){bkft._modelSizeScale = Convert.ToSingle(dataTable[i][12]);}
+            if(dataTable[i][12] != string.Empty){bkft._modelSizeScale = Convert.ToSingle(dataTable[i][12], CultureInfo.InvariantCulture);}
 
             bkft._soundName = new string[3];
             if (dataTable[i][13] != string.Empty){ bkft._soundName[0] = dataTable[i][13]; }
@@ -326,12 +326,12 @@ public class BKTable : MonoBehaviour
             if(dataTable[i][2] != string.Empty){bkit._nameTextCode = Convert.ToInt32(dataTable[i][2]);}
             if(dataTable[i][3] != string.Empty){bkit._descTextCode = Convert.ToInt32(dataTable[i][3]);}
             if(dataTable[i][4] != string.Empty){bkit._userActivation = Convert.ToInt32(dataTable[i][4]);}
-            if(dataTable[i][5] != string.Empty){bkit._slow = Convert.ToSingle(dataTable[i][5]);}
+            if(dataTable[i][5] != string.Empty){bkit._slow = Convert.ToSingle(dataTable[i][5], CultureInfo.InvariantCulture);}
             if(dataTable[i][6] != string.Empty){bkit._bomb = Convert.ToInt32(dataTable[i][6]);}
-            if(dataTable[i][7] != string.Empty){bkit._armor = Convert.ToSingle(dataTable[i][7]);}
-            if (dataTable[i][8] != string.Empty){ bkit._additionalAttackRange = Convert.ToSingle(dataTable[i][8]); }
-            if (dataTable[i][9] != string.Empty){ bkit._additionalHealthEffect = Convert.ToSingle(dataTable[i][9]); }
-            if(dataTable[i][10] != string.Empty){bkit._durationTime = Convert.ToSingle(dataTable[i][10]);}
+            if(dataTable[i][7] != string.Empty){bkit._armor = Convert.ToSingle(dataTable[i][7], CultureInfo.InvariantCulture);}
+            if (dataTable[i][8] != string.Empty){ bkit._additionalAttackRange = Convert.ToSingle(dataTable[i][8], CultureInfo.InvariantCulture); }
+            if (dataTable[i][9] != string.Empty){ bkit._additionalHealthEffect = Convert.ToSingle(dataTable[i][9], CultureInfo.InvariantCulture); }
+            if(dataTable[i][10] != string.Empty){bkit._durationTime = Convert.ToSingle(dataTable[i][10], CultureInfo.InvariantCulture);}
             if (dataTable[i][11] != string.Empty){ bkit._coinPrice = Convert.ToInt32(dataTable[i][11]); }
             if(dataTable[i][12] != string.Empty){bkit._iconName = dataTable[i][12];}
             if(dataTable[i][13] != string.Empty){bkit._useIconName = dataTable[i][13];}

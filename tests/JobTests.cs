@@ -304,6 +304,8 @@ public class JobTests : GameTest
         Assert.Equal(0.01f, foe.GetVelocity(), 4);
         Host.Wait(3f);
         Assert.InRange(UI._slotCoolTimeImage[0].fillAmount, 0.05f, 0.2f);
+        // A second press while the slow runs neither slows again nor restarts the times.
+        UI._slotButton[0].onClick.Invoke();
         Host.Wait(2.2f);
         Assert.Equal(0.02f, foe.GetVelocity(), 4);
 
@@ -596,6 +598,20 @@ public class JobTests : GameTest
         Assert.Equal(BKDefender.BKDefenderAttackType.Ranged, ((BKDefenderTable)table._defenderTable[1000002])._attackType);
         Assert.Equal(0.5f, ((BKItemTable)table._itemTable[3000002])._slow);
         Assert.Equal(5, ((BKTextTable)table._textTable[9010001])._text.Count(t => !string.IsNullOrEmpty(t)));
+
+        // The tables' decimal points read the same on a locale that writes a comma.
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            BKTable comma = new GameObject("BKTable").AddComponent<BKTable>();
+            Assert.True(comma.Initialize());
+            Assert.Equal(0.5f, ((BKItemTable)comma._itemTable[3000002])._slow);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -626,6 +642,7 @@ public class JobTests : GameTest
         foe.AddHealth(-1000);
         Host.RunFrames(5);
         Assert.True(foe.transform.position.x < before.x);
+        Assert.True(foeMat.color.a < 1f);
         Host.RunFrames(40);
         Assert.DoesNotContain(foe.gameObject, Foes);
 

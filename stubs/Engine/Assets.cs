@@ -18,11 +18,13 @@ namespace UnityEngine
         {
             name = source.name;
             mainTexture = source.mainTexture;
+            color = source.color;
             offsets = new Dictionary<string, Vector2>(source.offsets);
             scales = new Dictionary<string, Vector2>(source.scales);
         }
 
         public Texture mainTexture { get; set; }
+        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
         public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
         public void SetTextureScale(string name, Vector2 value) => scales[name] = value;

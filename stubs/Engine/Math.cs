@@ -1,4 +1,4 @@
-// Stand-in of the Unity engine: Vector2, Vector3, Quaternion, Rect, Mathf and Random.
+// Stand-in of the Unity engine: Vector2, Vector3, Quaternion, Rect, Color, Mathf and Random.
 using System;
 using System.Globalization;
 
@@ -145,12 +145,20 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }    }
 
+    public struct Color
+    {
+        public float r, g, b, a;
+
+        public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    }
+
     public static class Mathf
     {
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
         public static float Min(float a, float b) => a < b ? a : b;
         public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
     }
 
     public static class Random
