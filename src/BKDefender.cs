@@ -122,7 +122,7 @@ public class BKDefender : MonoBehaviour
                         else
                         {
                             //서있는 상태 에니메이션으로 돌리기
-                            SetState(BKCharacterState.BKCharacterState_Begin);
+                            SetState(BKCharacterState.Idle);
                         }
 
                         _aniTime = Time.fixedTime;
@@ -143,7 +143,7 @@ public class BKDefender : MonoBehaviour
                         else
                         {
                                     //서있는 상태 에니메이션으로 돌리기
-                            SetState(BKCharacterState.BKCharacterState_Begin);                        
+                            SetState(BKCharacterState.Idle);                        
                         }
 
                         _aniTime = Time.fixedTime;
@@ -300,7 +300,7 @@ public class BKDefender : MonoBehaviour
         _attackSpeed = 1f / _tableData._attackPerSecond;
         _nextAttackTime = 0f;
 
-        _state = BKCharacterState.BKCharacterState_Begin;
+        _state = BKCharacterState.Idle;
 
         _aniStartIndex = 0;
         _aniCurIndex = 0;
@@ -355,7 +355,7 @@ public class BKDefender : MonoBehaviour
     {
         _state = state_;
 
-        if(_state == BKCharacterState.BKCharacterState_Begin) //idle
+        if(_state == BKCharacterState.Idle) //idle
         {
             _aniStartIndex = ((int)_direction)* 10 + 10;
             _aniCurIndex = _aniStartIndex;

@@ -56,7 +56,7 @@ public class BKFoe : MonoBehaviour
 			{
 				// Frame arrays end in a null slot; reaching it loops the walk cycle back to frame
 				// 0.
-				if (_state == BKCharacterState.BKCharacterState_Begin)
+				if (_state == BKCharacterState.Idle)
 				{
 					if (_aniTime + 0.15f < Time.fixedTime)
 					{
@@ -87,7 +87,7 @@ public class BKFoe : MonoBehaviour
 						}
 						else if (_health > 0)
 						{
-							SetState(BKCharacterState.BKCharacterState_Begin);
+							SetState(BKCharacterState.Idle);
 						}
 						
 						_aniTime = Time.fixedTime;
@@ -104,7 +104,7 @@ public class BKFoe : MonoBehaviour
 						}
 						else
 						{
-							SetState(BKCharacterState.BKCharacterState_Begin);
+							SetState(BKCharacterState.Idle);
 						}	
 
 						_aniTime = Time.fixedTime;
@@ -237,7 +237,7 @@ public class BKFoe : MonoBehaviour
 	{
 		_state = state_;
 		
-		if (_state == BKCharacterState.BKCharacterState_Begin)
+		if (_state == BKCharacterState.Idle)
 		{
 			_aniStartIndex = 0;
 			_aniCurIndex = _aniStartIndex;	

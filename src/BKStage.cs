@@ -275,7 +275,7 @@ public class BKStage: ScriptableObject
 		{
 			if (!_logoBGM)
 			{
-				_audioManager.PlayBGM(BKBGMCode.BKBGMCode_Begin);
+				_audioManager.PlayBGM(BKBGMCode.Logo);
 				_logoBGM = true;
 			}
 
@@ -1045,7 +1045,7 @@ public class BKStage: ScriptableObject
 
 	public void ReadySelectDefender()
 	{
-		SetDefenderDirection(BKDirection.BKDirection_Begin);
+		SetDefenderDirection(BKDirection.LeftTop);
 		foreach (GameObject obj in _defenderList.Values)
 		{
 			if (_selectDefender.GetComponent<BKDefender>().GetCode() != obj.GetComponent<BKDefender>().GetCode())
@@ -1053,7 +1053,7 @@ public class BKStage: ScriptableObject
 			else
 			{
 				_selectDefender.GetComponent<BKDefender>().Reset();
-				_selectDefender.GetComponent<BKDefender>().SetState(BKCharacterState.BKCharacterState_Begin);
+				_selectDefender.GetComponent<BKDefender>().SetState(BKCharacterState.Idle);
 				_selectDefender.GetComponent<BKDefender>().SetActive(true);
 			}
 		}
@@ -1207,7 +1207,7 @@ public class BKStage: ScriptableObject
 	{
 		if (_coinList.Count > 0)
 		{
-			_audioManager.PlayEnv(BKEnvAudioCode.BKEnvAudioCode_Begin);
+			_audioManager.PlayEnv(BKEnvAudioCode.GetCoin);
 
 			foreach (GameObject obj in _coinList.ToList())
 			{
@@ -1463,7 +1463,7 @@ public class BKStage: ScriptableObject
 		if (_selectItem [indexCode_].IsUsed())
 			return;
 
-		_audioManager.PlayEffect (BKUIAudioCode.BKUIAudioCode_Begin);
+		_audioManager.PlayEffect (BKUIAudioCode.Click);
 
 		if (!_selectItem [indexCode_].Use())
 			return;

@@ -34,8 +34,7 @@ public class BKUIHandler : MonoBehaviour {
     public void OnLeftTopButtonClick()
     {
         _audioManager.PlayEffect(BKUIAudioCode.ControlDir);
-        // BKDirection_Begin is the first enum value and stands for the left-top direction here.
-        _stage.SetDefenderDirection(BKDirection.BKDirection_Begin);
+        _stage.SetDefenderDirection(BKDirection.LeftTop);
     }
 
     public void OnRightTopButtonClick()
@@ -90,152 +89,151 @@ public class BKUIHandler : MonoBehaviour {
 
     public void OnFeedFacebookClick()
     {
-        // BKUIAudioCode_Begin is the first UI audio code and serves as the generic click sound.
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.OpenFeedFacebook();
     }
 
     public void OnSkipAdsClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.SkipAds();
     }
 
     public void OnPostClick(string message_)
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.PostScreenshot(message_);
     }
 
     public void OnPostCancelClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.CloseFeedFacebook();
     }
 
     public void OnStoreClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowStore(true);
     }
     
     public void OnStoreOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowStore(false);
     }
 
     public void OnOptionClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.OpenOption();
     }
 
     public void OnOptionOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.CloseOption();
     }
 
     public void OnBGMClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ToggleBGM();
     }
 
     public void OnSoundClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ToggleSound();
     }
 
     public void OnLanguageClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowLanguageSelect(true);
     }
 
     public void OnLanguageOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowLanguageSelect(false);
     }
 
     public void OnLanguageSelectClick(int languageCode_)
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ChangeLocalizationText(languageCode_);
     }
 
     public void OnGuideClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowGuide(true);
     }
 
     public void OnGuideOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowGuide(false);
     }
 
     public void OnUpdateNoteClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowUpdateNote(true);
     }
 
     public void OnUpdateNoteOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowUpdateNote(false);
     }
     
     public void OnCreditClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowCredit(true);
     }
 
     public void OnCreditOutClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.ShowCredit(false);
     }
 
     public void OnRateClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.LinkRate();
     }
 
     public void OnAlienVsAnimalClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.LinkAlienVsAnimal();
     }
 
     public void OnPelraToClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.LinkPelraTo();
     }
 
     public void OnFacebookClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.LoginFacebook();
     }
 
     public void OnItemSelectClick(int itemCode_)
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.SelectItem(itemCode_);
     }
 
     public void OnItemBuyClick(int itemCode_)
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.BuyItem(itemCode_);
     }
 
@@ -287,7 +285,7 @@ public class BKUIHandler : MonoBehaviour {
 
     public void OnPauseClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         // Toggles only between 1 and 0. Any other timeScale set elsewhere, such as a slow-motion
         // value, gets reset to 1 by the next press.
         if(Time.timeScale == 1f)
@@ -302,13 +300,13 @@ public class BKUIHandler : MonoBehaviour {
 
     public void OnDefenderSelectLeftClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.SelectDefenderLeft();
     }
 
     public void OnDefenderSelectRightClick()
     {
-        _audioManager.PlayEffect(BKUIAudioCode.BKUIAudioCode_Begin);
+        _audioManager.PlayEffect(BKUIAudioCode.Click);
         _stage.SelectDefenderRight();
     }
 

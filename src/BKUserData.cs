@@ -78,7 +78,7 @@ public class BKUserData : MonoBehaviour
         _enableBGM = true;
         _enableSound = true;
 
-        _selectLanguage = BKLanguage.BKLanguage_Begin;
+        _selectLanguage = BKLanguage.English;
         if (Application.systemLanguage == SystemLanguage.Korean)
         {
             _selectLanguage = BKLanguage.Korean;
