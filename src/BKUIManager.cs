@@ -469,17 +469,17 @@ public class BKUIManager : MonoBehaviour
 			_itemList[index].name                 = itemTable._code.ToString();
 			Text[] textArr                        = _itemList[index].GetComponentsInChildren<Text>();
 			// The count stays empty until SetItem reports an owned count.
-			textArr[(int)BKItem.BKItem_Count].text = string.Empty;
-			textArr[(int)BKItem.BKItem_Coin].text  = itemTable._coinPrice.ToString();
+			textArr[BKItem.BKItem_Count].text = string.Empty;
+			textArr[BKItem.BKItem_Coin].text  = itemTable._coinPrice.ToString();
 
 			Image[] imageArr                  = _itemList[index].GetComponentsInChildren<Image>();
 			Texture2D texture                 = Resources.Load<Texture2D>(itemTable._iconName);
 			Rect rect                         = new Rect(0, 0, texture.width, texture.height);
 			Vector2 pivot                     = new Vector2(texture.width / 2f, texture.height / 2f);
-			imageArr[(int)BKItem.BKItem_Icon].sprite = Sprite.Create(texture, rect, pivot);
-			imageArr[(int)BKItem.BKItem_PlugIn].enabled = false;
-			imageArr[(int)BKItem.BKItem_NormalButton].enabled = false;
-			imageArr[(int)BKItem.BKItem_PressButton].enabled = false;
+			imageArr[BKItem.BKItem_Icon].sprite = Sprite.Create(texture, rect, pivot);
+			imageArr[BKItem.BKItem_PlugIn].enabled = false;
+			imageArr[BKItem.BKItem_NormalButton].enabled = false;
+			imageArr[BKItem.BKItem_PressButton].enabled = false;
 
 			// The code is copied into a local so that each listener captures its own item's code.
 			int itemCode = itemTable._code;
@@ -491,14 +491,14 @@ public class BKUIManager : MonoBehaviour
 				_uiHandler.OnItemSelectClick(itemCode);
 			});
 
-			buttonArr[(int)BKItem.BKItem_Buy].onClick.RemoveAllListeners();
-			buttonArr[(int)BKItem.BKItem_Buy].onClick.AddListener(() => {
+			buttonArr[BKItem.BKItem_Buy].onClick.RemoveAllListeners();
+			buttonArr[BKItem.BKItem_Buy].onClick.AddListener(() => {
 				_uiHandler.OnItemBuyClick(itemCode);
 			});
 
 			// Buying starts disabled. SetItemButton or SetItem enables it according to the
 			// player's coins.
-			buttonArr[(int)BKItem.BKItem_Buy].interactable = false;
+			buttonArr[BKItem.BKItem_Buy].interactable = false;
 
 			++index;
 		}
@@ -530,24 +530,24 @@ public class BKUIManager : MonoBehaviour
 		{
 			// An owned item shows either the normal image or the plugged-in image, depending on
 			// whether it is selected.
-			images[(int)BKItem.BKItem_NormalButton].enabled = !select_;
-			images[(int)BKItem.BKItem_PressButton].enabled = false;
-			images[(int)BKItem.BKItem_PlugIn].enabled = select_;
+			images[BKItem.BKItem_NormalButton].enabled = !select_;
+			images[BKItem.BKItem_PressButton].enabled = false;
+			images[BKItem.BKItem_PlugIn].enabled = select_;
 			
-			texts[(int)BKItem.BKItem_Count].text = count_.ToString();
-			texts[(int)BKItem.BKItem_Coin].text = price_.ToString();
+			texts[BKItem.BKItem_Count].text = count_.ToString();
+			texts[BKItem.BKItem_Coin].text = price_.ToString();
 		}
 		else
 		{
-			images[(int)BKItem.BKItem_NormalButton].enabled = false;
-			images[(int)BKItem.BKItem_PressButton].enabled = false;
-			images[(int)BKItem.BKItem_PlugIn].enabled = false;
+			images[BKItem.BKItem_NormalButton].enabled = false;
+			images[BKItem.BKItem_PressButton].enabled = false;
+			images[BKItem.BKItem_PlugIn].enabled = false;
 
-			texts[(int)BKItem.BKItem_Count].text = string.Empty;
-			texts[(int)BKItem.BKItem_Coin].text = price_.ToString();
+			texts[BKItem.BKItem_Count].text = string.Empty;
+			texts[BKItem.BKItem_Coin].text = price_.ToString();
 		}
 
-		buttons[(int)BKItem.BKItem_Buy].interactable = enable_;
+		buttons[BKItem.BKItem_Buy].interactable = enable_;
 	}
 
 	// Button
@@ -560,7 +560,7 @@ public class BKUIManager : MonoBehaviour
 			// An item can be bought only when the coins cover its price. Equal coins are enough,
 			// so 100 coins buys a 100-coin item.
 			bool enable             = currentCoin_ >= itemTable._coinPrice ? true : false;
-			buttonArr[2].interactable = enable;
+			buttonArr[BKItem.BKItem_Buy].interactable = enable;
 
 			++index;
 		}
