@@ -236,7 +236,7 @@ public class BKStage: ScriptableObject
 				// records _previousPoint, so a drag may start outside the band and end inside it.
 				if (currentPoint.y >= _minScrollY && currentPoint.y <= _maxScrollY)
 				{
-					Vector2 swipe = (Vector2)currentPoint - (Vector2)_previousPoint;
+					Vector2 swipe = currentPoint - _previousPoint;
 					// Releases that move 3 pixels or less are treated as taps and change no slot,
 					// so a button press on the carousel does not also rotate it.
 					if (swipe.magnitude > 3.0f)
@@ -246,7 +246,7 @@ public class BKStage: ScriptableObject
 						// which side of "up" the swipe lies on, and mirroring that side to 360
 						// minus the angle gives a full-circle bearing. Bearings under 180 then
 						// select left and the rest select right.
-						if (Vector3.Cross ((Vector3)swipe, (Vector3)Vector2.up).z < 0)
+						if (Vector3.Cross (swipe, Vector2.up).z < 0)
 						{
 							ang = 360.0f - ang;
 						}
@@ -469,7 +469,7 @@ public class BKStage: ScriptableObject
 				if (((BKStageTable)_table._stageTable [_stageTableIndex])._backgoundPrefebName != ((BKStageTable)_table._stageTable [_stageTableIndex - 1])._backgoundPrefebName)
 				{
 					Destroy(_backgound);
-					_backgound = Instantiate (Resources.Load<GameObject> (((BKStageTable)_table._stageTable [_stageTableIndex])._backgoundPrefebName)) as GameObject;
+					_backgound = Instantiate (Resources.Load<GameObject> (((BKStageTable)_table._stageTable [_stageTableIndex])._backgoundPrefebName));
 				}
 
 				_uiManager.SetStageText(_currentStage);
@@ -515,9 +515,8 @@ public class BKStage: ScriptableObject
 				{
 					_rushStartTime = Time.fixedTime;
 
-					int index2 = 0;
-					index2 = UnityEngine.Random.Range (0, ((BKStageTable)_table._stageTable[_stageTableIndex])._rushFoeCode.Length);
-					CreateFoe(((BKStageTable)_table._stageTable[_stageTableIndex])._rushFoeCode[index2],
+					int foeCodeIndex = UnityEngine.Random.Range (0, ((BKStageTable)_table._stageTable[_stageTableIndex])._rushFoeCode.Length);
+					CreateFoe(((BKStageTable)_table._stageTable[_stageTableIndex])._rushFoeCode[foeCodeIndex],
 						((BKStageTable)_table._stageTable[_stageTableIndex])._foeMinVelocityScale * _slowFoeMovement,
 						((BKStageTable)_table._stageTable[_stageTableIndex])._foeMaxVelocityScale * _slowFoeMovement,
 						_rushDirection);
@@ -567,9 +566,8 @@ public class BKStage: ScriptableObject
 			// also sets a random gap before the next.
 			if ((_nextFoeTime <= Time.fixedTime) && (_extraFoe != 0))
 			{
-				int index2 = 0;
-				index2 = UnityEngine.Random.Range (0, ((BKStageTable)_table._stageTable[_stageTableIndex])._extraFoeCode.Length);
-				CreateFoe(((BKStageTable)_table._stageTable[_stageTableIndex])._extraFoeCode[index2],
+				int foeCodeIndex = UnityEngine.Random.Range (0, ((BKStageTable)_table._stageTable[_stageTableIndex])._extraFoeCode.Length);
+				CreateFoe(((BKStageTable)_table._stageTable[_stageTableIndex])._extraFoeCode[foeCodeIndex],
 					((BKStageTable)_table._stageTable[_stageTableIndex])._foeMinVelocityScale * _slowFoeMovement * 1.7f,
 					((BKStageTable)_table._stageTable[_stageTableIndex])._foeMaxVelocityScale * _slowFoeMovement * 1.7f,
 					BKDirection.BKDirection_None);
@@ -725,7 +723,7 @@ public class BKStage: ScriptableObject
 		}
 		SetSelectDefender();
 
-		_backgound = Instantiate (Resources.Load<GameObject> ("GameObject/Background/Background_Red")) as GameObject;
+		_backgound = Instantiate (Resources.Load<GameObject> ("GameObject/Background/Background_Red"));
 			
 		return result;
 	}
