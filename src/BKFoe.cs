@@ -149,7 +149,7 @@ public class BKFoe : MonoBehaviour
 	}
 	public bool Initialize(int index_, BKFoeTable tableData_, BKDirection direction_ = BKDirection.BKDirection_None)
 	{
-		bool isAdded = true;
+		bool success = true;
 
 		_tableData = tableData_;
 
@@ -167,8 +167,8 @@ public class BKFoe : MonoBehaviour
 		
 		if(_foeGO == null)
 		{
-			isAdded = false;
-			return isAdded;
+			success = false;
+			return success;
 		}
 		
 		if (direction_ == BKDirection.BKDirection_None)
@@ -216,7 +216,7 @@ public class BKFoe : MonoBehaviour
 		modelScale.Set(modelScale.x * _tableData._modelSizeScale,modelScale.y * _tableData._modelSizeScale,modelScale.z * _tableData._modelSizeScale);
 		_foeGO.transform.localScale = modelScale;
 		
-		return isAdded;
+		return success;
 	}
 	public void CleanUp()
 	{

@@ -42,13 +42,13 @@ public class BKHealth : MonoBehaviour
 	}
 	public bool Initialize(int health_, BKDirection direction_ = BKDirection.BKDirection_None)
 	{
-		bool isAdded = true;
+		bool success = true;
 
 		_go = gameObject;
 		if(_go == null)
 		{
-			isAdded = false;
-			return isAdded;
+			success = false;
+			return success;
 		}
 		
 		_health = health_;
@@ -67,7 +67,7 @@ public class BKHealth : MonoBehaviour
 		// Starts 10 units behind the centre along its facing, then advances 0.05 per fixed step.
 		_go.transform.Translate(0f, 0f, -10f);	
 		
-		return isAdded;
+		return success;
 	}
 	public void CleanUp()
 	{

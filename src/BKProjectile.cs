@@ -44,13 +44,13 @@ public class BKProjectile : MonoBehaviour
 	}
 	public bool Initialize(int index_, BKDefenderTable tableData_, float addAttackRange_, BKDirection direction_ = BKDirection.BKDirection_None)
 	{
-		bool isAdded = true;
+		bool success = true;
 
 		_go = gameObject;
 		if (_go == null)
 		{
-			isAdded = false;
-			return isAdded;
+			success = false;
+			return success;
 		}
 		
 		_velocity = tableData_._projectileSpeed;
@@ -72,7 +72,7 @@ public class BKProjectile : MonoBehaviour
 		_go.transform.Rotate(_directionRotate);
 		_go.transform.Translate(0f, 0f, 1f);		
 		
-		return isAdded;
+		return success;
 	}
 	
 	public void CleanUp()
