@@ -103,9 +103,6 @@ public class BKNetworkManager : MonoBehaviour
             eventHandler_(accountName_, response);
             yield break;
         }
-        string reserved = "new_user=";
-        int idx = newUser.IndexOf (reserved) + reserved.Length;
-        string result = newUser.Substring (idx, newUser.Length - idx);
 
         if (newUser.IndexOf("true") >= 0)
         {
@@ -169,9 +166,6 @@ public class BKNetworkManager : MonoBehaviour
             eventHandler_(accountName_, response);
             yield break;
         }
-        string reserved = "account_create=";
-        int idx = newUser.IndexOf(reserved) + reserved.Length;
-        string result = newUser.Substring(idx, newUser.Length - idx);
 
         if (newUser.IndexOf("success") >= 0)
         {
@@ -228,9 +222,6 @@ public class BKNetworkManager : MonoBehaviour
             eventHandler_(accountName_, password_, response);
             yield break;
         }
-        string reserved = "login=";
-        int idx = newUser.IndexOf(reserved) + reserved.Length;
-        string result = newUser.Substring(idx, newUser.Length - idx);
 
         if (newUser.IndexOf("success") >= 0)
         {

@@ -716,9 +716,6 @@ public class BKUserData : MonoBehaviour
             eventHandler_.Invoke(userName_, response);
             yield break;
         }
-        string reserved = "new_user=";
-        int idx = newUser.IndexOf(reserved) + reserved.Length;
-        string result = newUser.Substring(idx, newUser.Length - idx);
         if (newUser.IndexOf("true") >= 0)
         {
             response = 2;
@@ -770,9 +767,6 @@ public class BKUserData : MonoBehaviour
             eventHandler_.Invoke(response);
             yield break;
         }
-        string reserved = "account_create=";
-        int idx = newUser.IndexOf(reserved) + reserved.Length;
-        string result = newUser.Substring(idx, newUser.Length - idx);
         if (newUser.IndexOf("success") >= 0)
         {
             response = 2;
@@ -824,9 +818,6 @@ public class BKUserData : MonoBehaviour
             eventHandler_.Invoke(userName_, response);
             yield break;
         }
-        string reserved = "login=";
-        int idx = newUser.IndexOf(reserved) + reserved.Length;
-        string result = newUser.Substring(idx, newUser.Length - idx);
         if (newUser.IndexOf("success") >= 0)
         {
             response = 2;
