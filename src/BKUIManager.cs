@@ -332,8 +332,7 @@ public class BKUIManager : MonoBehaviour
 				}
 			}
 
-			Vector3 descPos = new Vector3();
-			descPos         = _descItemPanel.transform.localPosition;
+			Vector3 descPos = _descItemPanel.transform.localPosition;
 			descPos.x       = _descItemXPosition[index] + 540f;
 			_descItemPanel.transform.localPosition = descPos;
 			_descItemPanel.gameObject.SetActive(true);
@@ -686,15 +685,11 @@ public class BKUIManager : MonoBehaviour
 	}
 	public void SetStageText(int currentStage)
 	{
-		string stage = string.Empty;
-		stage = "Stage " + currentStage.ToString();
-		_currentStage.text = stage;
+		_currentStage.text = "Stage " + currentStage.ToString();
 	}
 	public void SetHealthText(int currentHealth, int maxHealth)
 	{
-		string health = string.Empty;
-		health = currentHealth.ToString() + "/" + maxHealth.ToString();
-		_currentHealth.text = health;
+		_currentHealth.text = currentHealth.ToString() + "/" + maxHealth.ToString();
 
 		// The bar's width is scaled by the health fraction. For 30 of 120 health, the scale is
 		// 0.25.
