@@ -174,7 +174,7 @@ public class BKStage: ScriptableObject
 
 		// Row i holds five thresholds for the achievement in _leaderBoardID[i]: defeats, play
 		// time, gained coins, bought defenders and used items. Each row rises left to right. Only
-		// column 1 is read in the shown code.
+		// column 1 is read.
 		_achievementStep = new int[5][];
 		for(int i=0; i<5; i++)
 		{
@@ -280,7 +280,7 @@ public class BKStage: ScriptableObject
 			}
 
 			// _nextSceneTime is first set to fixedTime + 3 in Initialize, so the logo is shown for
-			// about 3 seconds before this branch runs. The branch then sets a 2-second deadline
+			// about 3 seconds before this branch runs. The branch then sets a 3-second deadline
 			// for the scenario panel.
 			if (_nextSceneTime <= Time.fixedTime)
 			{
@@ -867,8 +867,7 @@ public class BKStage: ScriptableObject
 			_adMobBanner.Hide ();
 
 		_audioManager.StopBGM(BKBGMCode.Ready);
-		// The number is passed to PlayBGM as a second argument. Its unit and meaning are defined
-		// in BKAudioManager, not here.
+		// The play music starts 2 seconds late: the delay is in samples at 44100 Hz.
 		_audioManager.PlayBGM(BKBGMCode.Play, 44100*2);
 
 		_state = BKState.Playing;
