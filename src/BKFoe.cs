@@ -23,7 +23,7 @@ public class BKFoe : MonoBehaviour
 	{
 		BKAudioIndex_None = -1,
 		BKAudioIndex_Begin = 0,
-		Attack = 0,
+		Attack = BKAudioIndex_Begin,
 		Hit,
 		Death,
 		BKAudioIndex_End = Death,

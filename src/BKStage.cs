@@ -19,13 +19,13 @@ public class BKStage: ScriptableObject
 	{
 		BKState_None = -1,
 		BKState_Begin = 0,
-		Logo = 0,
+		Logo = BKState_Begin,
 		Scenario,
 		Ready,
 		Playing,
 		Result,
-		BKState_End = 4,
-		BKState_Count = 5,
+		BKState_End = Result,
+		BKState_Count,
 	};
 	/// <summary>
 	/// The game begins in Logo. FixedUpdate then steps through Logo to Scenario to Ready on timers,

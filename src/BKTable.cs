@@ -72,7 +72,7 @@ public class BKFoeTable : ScriptableObject
         BKFoeMovePattern_None = -1,
         BKFoeMovePattern_Begin = 0,
 
-        Sample_1 = 0,
+        Sample_1 = BKFoeMovePattern_Begin,
         Sample_2,
 
         BKFoeMovePattern_End = Sample_2,
